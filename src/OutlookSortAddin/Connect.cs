@@ -1581,12 +1581,12 @@ namespace OutlookSortAddin
                         return;
                     }
                 }
-                else if (!formSelectFolder.InitializeForm(true, false) && formSelectFolder.Error.ErrorNumber != 0)
-                {
-                    formSelectFolder.Error.HandleError();
+            }
+            else if (!formSelectFolder.InitializeForm(true, false) && formSelectFolder.Error.ErrorNumber != 0)
+            {
+                formSelectFolder.Error.HandleError();
 
-                    return;
-                }
+                return;
             }
 
             //Check result from form
