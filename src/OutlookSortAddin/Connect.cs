@@ -408,7 +408,7 @@ namespace OutlookSortAddin
 
                 // Initialize application settings
                 AppGeneralOperations genOps = new AppGeneralOperations();
-                AppSettings appSettings = genOps.GetSettingsFromRegistry();
+                AppPluginOptions appSettings = genOps.GetSettingsFromRegistry();
                 // Startup stops only when no settings could be read, saving defaults also failed,
                 // and an error number was recorded.
                 if (null == appSettings && !genOps.SaveSettingsToRegistry() && genOps.Error.ErrorNumber != 0)
