@@ -393,7 +393,8 @@ namespace OutlookSortAddin
 		/// <summary>
 		/// Rebuilds the view from cached nodes one depth at a time, so every parent is already
 		/// attached before its children are inserted. Top-level nodes go to their saved NodeIndex,
-		/// which keeps the order set with the move buttons. Deeper levels are placed by name.
+		/// which keeps the order set with the move buttons. Deeper levels are placed by name. An
+		/// index past the end puts the node at the end.
 		/// </summary>
 		private void InitializeTreeView()
 		{
@@ -417,7 +418,7 @@ namespace OutlookSortAddin
 						node.Remove(); //Remove the tree-node from any old tree
 						if (i == 1)
 						{
-							this.lstEmailFolders.Nodes.Insert(node.NodeIndex, node); //append root nodes to view
+							this.lstEmailFolders.Nodes.Insert(Math.Min(node.NodeIndex, this.lstEmailFolders.Nodes.Count), node); //append root nodes to view
 						}
 						else
 						{
@@ -426,7 +427,7 @@ namespace OutlookSortAddin
 								OutlookFolderTreeNode parentNode = AppCurrentContext.GetInstance().PluginOptions.FoldersTreeCollection[node.ParentID];
                                 if (parentNode.FirstNode == null)
                                 {
-                                    parentNode.Nodes.Insert(node.NodeIndex, node);
+                                    parentNode.Nodes.Insert(Math.Min(node.NodeIndex, parentNode.Nodes.Count), node);
                                 }
                                 else
                                 {
@@ -437,18 +438,18 @@ namespace OutlookSortAddin
                                             int startsWith = String.Compare(node.Text, childNode.Text);
                                             if (startsWith < 0)
                                             {
-                                                parentNode.Nodes.Insert(node.NodeIndex, node);
+                                                parentNode.Nodes.Insert(Math.Min(node.NodeIndex, parentNode.Nodes.Count), node);
                                                 break;
                                             }
                                             else if (childNode.Equals(parentNode.LastNode))
                                             {
-                                                parentNode.Nodes.Insert(node.NodeIndex + 1, node);
+                                                parentNode.Nodes.Insert(Math.Min(node.NodeIndex + 1, parentNode.Nodes.Count), node);
                                                 break;
                                             }
                                         }
                                         else
                                         {
-                                            parentNode.Nodes.Insert(node.NodeIndex, node);
+                                            parentNode.Nodes.Insert(Math.Min(node.NodeIndex, parentNode.Nodes.Count), node);
                                             break;
                                         }
                                         // NodeIndex is advanced once for each existing child
