@@ -620,15 +620,17 @@ namespace OutlookSortAddin
 						return;
 					}
 
+					// Read before Remove: Mono gives a removed node Index 0.
+					int index = node.Index;
 					node.Remove(); //Remove the tree-node from any old tree
 
 					if (parentNode != null)
 					{
-						parentNode.Nodes.Insert(node.Index - 1, node);
+						parentNode.Nodes.Insert(index - 1, node);
 					}
 					else
 					{
-						this.lstEmailFolders.Nodes.Insert(node.Index - 1, node);
+						this.lstEmailFolders.Nodes.Insert(index - 1, node);
 					}
 
 					this.lstEmailFolders.SelectedNode = node;
@@ -656,8 +658,9 @@ namespace OutlookSortAddin
 							return;
 						}
 
+						int index = node.Index;
 						node.Remove(); //Remove the tree-node from any old tree
-                        parentNode.Nodes.Insert(node.Index + 1, node);
+                        parentNode.Nodes.Insert(index + 1, node);
 					}
 					else
 					{
@@ -666,8 +669,9 @@ namespace OutlookSortAddin
 							return;
 						}
 
+						int index = node.Index;
 						node.Remove(); //Remove the tree-node from any old tree
-						this.lstEmailFolders.Nodes.Insert(node.Index + 1, node);
+						this.lstEmailFolders.Nodes.Insert(index + 1, node);
 					}
 					
 					this.lstEmailFolders.SelectedNode = node;
