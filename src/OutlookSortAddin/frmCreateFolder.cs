@@ -154,14 +154,8 @@ namespace OutlookSortAddin
 		private void frmCreateFolder_Shown(object sender, EventArgs e)
 		{
 			this.Activate();
-			Control ActiveTextControl = this.ActiveControl;
-			// Walks the tab order from the active control until one reports the accessible role
-			// "Text", so the caret lands in the folder name box.
-			while (!ActiveTextControl.AccessibilityObject.Role.ToString().Equals("Text"))
-			{
-				ActiveTextControl = this.GetNextControl(ActiveTextControl, true);
-			}
-			this.ActiveControl = ActiveTextControl;
+			// The caret goes in the folder name box.
+			this.ActiveControl = folderName;
 		}
 		private void lblDefaultFoder_Click(Object sender, EventArgs e)
 		{
