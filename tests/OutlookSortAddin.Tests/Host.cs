@@ -10,11 +10,22 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace OutlookSortAddin.Tests
 {
+    /// <summary>Each test stops the dialog answers it left and fails on a dialog no answer took.</summary>
+    public abstract class AddinTest : IDisposable
+    {
+        protected Host host;
+
+        public void Dispose()
+        {
+            Dialogs.StopAll();
+        }
+    }
+
     /// <summary>
     /// Outlook's part for the tests: a small mailbox in the stand-in, and the add-in started behind
     /// its licence check, as OnConnection starts it once a licence is accepted.
     /// </summary>
-    public class Host : IDisposable
+    public class Host
     {
         public const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         public readonly Outlook.Application Outlook = new Outlook.Application();
@@ -91,11 +102,6 @@ namespace OutlookSortAddin.Tests
                     Dialogs.Get<CheckBox>(form, check).Checked = true;
                 Dialogs.Click(form, "btnOK");
             };
-        }
-
-        public void Dispose()
-        {
-            Dialogs.StopAll();
         }
     }
 }

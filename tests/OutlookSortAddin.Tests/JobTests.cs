@@ -15,16 +15,8 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 namespace OutlookSortAddin.Tests
 {
     /// <summary>One test for each job of the add-in, started as Outlook starts it.</summary>
-    public class JobTests : IDisposable
+    public class JobTests : AddinTest
     {
-        private Host host;
-
-        public void Dispose()
-        {
-            if (host != null)
-                host.Dispose();
-        }
-
         [Fact]
         public void LoadRefusedShowsTheLicenceMessageAndNoRibbon()
         {
@@ -185,10 +177,15 @@ namespace OutlookSortAddin.Tests
         public void Outlook2003ToolbarsRunTheHandlers()
         {
             host = new Host("11.0.8169").Start();
-            Office.CommandBar explorerBar = host.Outlook.ActiveExplorer().CommandBars["TuckAway"];
+            var explorerButtons = host.Outlook.ActiveExplorer().CommandBars["TuckAway"].Controls.Cast<Office.CommandBarButton>().ToArray();
+            Outlook.MailItem received = Host.Mail(host.Inbox, "Budget", "Ann");
+            host.Outlook.ActiveExplorer().AddToSelection(received);
+            Dialogs.Answer(Host.Pick("proj"));
+            explorerButtons.Single(b => b.Caption == "TuckAway").Execute();
+            Assert.Same(host.Projects, received.Parent);
             bool settingsOpened = false;
             Dialogs.Answer<frmSettings>(form => { settingsOpened = true; Dialogs.Click(form, "btnCancel"); });
-            explorerBar.Controls.Cast<Office.CommandBarButton>().Last().Execute();
+            explorerButtons.Single(b => b.Caption == "Settings").Execute();
             Assert.True(settingsOpened);
 
             Outlook.MailItem mail = Host.Mail(host.Drafts, "Quote", null, "Dan");
@@ -327,7 +324,6 @@ namespace OutlookSortAddin.Tests
             Assert.Equal("disk full", details);
             Assert.Equal(0, error.ErrorNumber);
             Assert.Equal("", error.Text);
-            Dialogs.StopAll();
         }
 
         [Fact]

@@ -8,16 +8,8 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 namespace OutlookSortAddin.Tests
 {
     /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
-    public class RuleTests : IDisposable
+    public class RuleTests : AddinTest
     {
-        private Host host;
-
-        public void Dispose()
-        {
-            if (host != null)
-                host.Dispose();
-        }
-
         private static string[] Texts(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
@@ -227,7 +219,9 @@ namespace OutlookSortAddin.Tests
         {
             host = new Host().Start();
             host.Outlook.ActiveExplorer().Close();
-            Assert.True(System.IO.File.Exists(Host.HistoryFile));
+            System.Xml.XmlDocument history = new System.Xml.XmlDocument();
+            history.Load(Host.HistoryFile);
+            Assert.Equal(6, history.SelectNodes("/root/value1/value").Count);
             bool asked = false;
             Dialogs.Answer<frmSelectFolder>(form => { asked = true; Dialogs.Click(form, "btnCancel"); });
             Host.Mail(host.Drafts, "Offer", null, "Carl").Send();
