@@ -16,7 +16,6 @@ namespace OutlookSortAddin
 		private CheckBox chkPromptOnSending;
 		private CheckBox chkAutoFile;
 		private CheckBox chkDisplayPF;
-		private CheckBox chkLogging;
 		private Label lblDefaultFolder;
 		private TextBox txtDefaultFolder;
 		private Button btnDefaultFolder;
@@ -42,7 +41,6 @@ namespace OutlookSortAddin
 			this.chkPromptOnSending = new System.Windows.Forms.CheckBox();
 			this.chkAutoFile = new System.Windows.Forms.CheckBox();
 			this.chkDisplayPF = new System.Windows.Forms.CheckBox();
-			this.chkLogging = new System.Windows.Forms.CheckBox();
 			this.lblDefaultFolder = new System.Windows.Forms.Label();
 			this.txtDefaultFolder = new System.Windows.Forms.TextBox();
 			this.btnDefaultFolder = new System.Windows.Forms.Button();
@@ -57,7 +55,6 @@ namespace OutlookSortAddin
 			this.grpMain.Controls.Add(this.chkPromptOnSending);
 			this.grpMain.Controls.Add(this.chkAutoFile);
 			this.grpMain.Controls.Add(this.chkDisplayPF);
-			this.grpMain.Controls.Add(this.chkLogging);
 			this.grpMain.Controls.Add(this.lblDefaultFolder);
 			this.grpMain.Controls.Add(this.txtDefaultFolder);
 			this.grpMain.Controls.Add(this.btnDefaultFolder);
@@ -66,7 +63,7 @@ namespace OutlookSortAddin
 			this.grpMain.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.grpMain.Location = new System.Drawing.Point(0, 0);
 			this.grpMain.Name = "grpMain";
-			this.grpMain.Size = new System.Drawing.Size(386, 220);
+			this.grpMain.Size = new System.Drawing.Size(386, 197);
 			this.grpMain.TabIndex = 0;
 			this.grpMain.TabStop = false;
 			this.grpMain.Text = "Settings";
@@ -95,17 +92,9 @@ namespace OutlookSortAddin
 			this.chkDisplayPF.TabIndex = 2;
 			this.chkDisplayPF.Text = "Show public folders";
 			// 
-			// chkLogging
-			// 
-			this.chkLogging.AutoSize = true;
-			this.chkLogging.Location = new System.Drawing.Point(12, 91);
-			this.chkLogging.Name = "chkLogging";
-			this.chkLogging.TabIndex = 3;
-			this.chkLogging.Text = "Write a log file";
-			// 
 			// lblDefaultFolder
 			// 
-			this.lblDefaultFolder.Location = new System.Drawing.Point(12, 120);
+			this.lblDefaultFolder.Location = new System.Drawing.Point(12, 97);
 			this.lblDefaultFolder.Name = "lblDefaultFolder";
 			this.lblDefaultFolder.Size = new System.Drawing.Size(80, 23);
 			this.lblDefaultFolder.TabIndex = 4;
@@ -115,7 +104,7 @@ namespace OutlookSortAddin
 			// txtDefaultFolder
 			// 
 			this.txtDefaultFolder.BackColor = System.Drawing.SystemColors.Window;
-			this.txtDefaultFolder.Location = new System.Drawing.Point(95, 122);
+			this.txtDefaultFolder.Location = new System.Drawing.Point(95, 99);
 			this.txtDefaultFolder.Name = "txtDefaultFolder";
 			this.txtDefaultFolder.ReadOnly = true;
 			this.txtDefaultFolder.Size = new System.Drawing.Size(240, 20);
@@ -124,7 +113,7 @@ namespace OutlookSortAddin
 			// btnDefaultFolder
 			// 
 			this.btnDefaultFolder.BackColor = System.Drawing.SystemColors.ButtonFace;
-			this.btnDefaultFolder.Location = new System.Drawing.Point(341, 120);
+			this.btnDefaultFolder.Location = new System.Drawing.Point(341, 97);
 			this.btnDefaultFolder.Name = "btnDefaultFolder";
 			this.btnDefaultFolder.Size = new System.Drawing.Size(33, 23);
 			this.btnDefaultFolder.TabIndex = 6;
@@ -136,7 +125,7 @@ namespace OutlookSortAddin
 			// 
 			this.btnCancel.BackColor = System.Drawing.SystemColors.ButtonFace;
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.btnCancel.Location = new System.Drawing.Point(260, 180);
+			this.btnCancel.Location = new System.Drawing.Point(260, 157);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(81, 26);
 			this.btnCancel.TabIndex = 8;
@@ -147,7 +136,7 @@ namespace OutlookSortAddin
 			// btnOK
 			// 
 			this.btnOK.BackColor = System.Drawing.SystemColors.ButtonFace;
-			this.btnOK.Location = new System.Drawing.Point(159, 180);
+			this.btnOK.Location = new System.Drawing.Point(159, 157);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(84, 26);
 			this.btnOK.TabIndex = 7;
@@ -161,7 +150,7 @@ namespace OutlookSortAddin
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.CancelButton = this.btnCancel;
-			this.ClientSize = new System.Drawing.Size(386, 220);
+			this.ClientSize = new System.Drawing.Size(386, 197);
 			this.Controls.Add(this.grpMain);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
 			this.MaximizeBox = false;
@@ -186,7 +175,6 @@ namespace OutlookSortAddin
 			this.chkPromptOnSending.Checked = options.PromptOnSending;
 			this.chkAutoFile.Checked = options.AutoFile;
 			this.chkDisplayPF.Checked = options.DisplayPF;
-			this.chkLogging.Checked = options.Logging;
 			this.defaultFolderEntryID = options.DefaultFolderEntryID;
 			this.defaultFolderStoreID = options.DefaultFolderStoreID;
 
@@ -233,7 +221,6 @@ namespace OutlookSortAddin
 			options.PromptOnSending = this.chkPromptOnSending.Checked;
 			options.AutoFile = this.chkAutoFile.Checked;
 			options.DisplayPF = this.chkDisplayPF.Checked;
-			options.Logging = this.chkLogging.Checked;
 			options.DefaultFolderEntryID = this.defaultFolderEntryID;
 			options.DefaultFolderStoreID = this.defaultFolderStoreID;
 
