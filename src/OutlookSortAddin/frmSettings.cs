@@ -97,7 +97,7 @@ namespace OutlookSortAddin
 			this.lblDefaultFolder.Location = new System.Drawing.Point(12, 97);
 			this.lblDefaultFolder.Name = "lblDefaultFolder";
 			this.lblDefaultFolder.Size = new System.Drawing.Size(80, 23);
-			this.lblDefaultFolder.TabIndex = 4;
+			this.lblDefaultFolder.TabIndex = 3;
 			this.lblDefaultFolder.Text = "Default Folder";
 			this.lblDefaultFolder.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
@@ -108,7 +108,7 @@ namespace OutlookSortAddin
 			this.txtDefaultFolder.Name = "txtDefaultFolder";
 			this.txtDefaultFolder.ReadOnly = true;
 			this.txtDefaultFolder.Size = new System.Drawing.Size(240, 20);
-			this.txtDefaultFolder.TabIndex = 5;
+			this.txtDefaultFolder.TabIndex = 4;
 			// 
 			// btnDefaultFolder
 			// 
@@ -116,7 +116,7 @@ namespace OutlookSortAddin
 			this.btnDefaultFolder.Location = new System.Drawing.Point(341, 97);
 			this.btnDefaultFolder.Name = "btnDefaultFolder";
 			this.btnDefaultFolder.Size = new System.Drawing.Size(33, 23);
-			this.btnDefaultFolder.TabIndex = 6;
+			this.btnDefaultFolder.TabIndex = 5;
 			this.btnDefaultFolder.Text = "...";
 			this.btnDefaultFolder.UseVisualStyleBackColor = false;
 			this.btnDefaultFolder.Click += new System.EventHandler(this.btnDefaultFolder_Click);
@@ -128,7 +128,7 @@ namespace OutlookSortAddin
 			this.btnCancel.Location = new System.Drawing.Point(260, 157);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(81, 26);
-			this.btnCancel.TabIndex = 8;
+			this.btnCancel.TabIndex = 7;
 			this.btnCancel.Text = "Cancel";
 			this.btnCancel.UseVisualStyleBackColor = false;
 			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
@@ -139,7 +139,7 @@ namespace OutlookSortAddin
 			this.btnOK.Location = new System.Drawing.Point(159, 157);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(84, 26);
-			this.btnOK.TabIndex = 7;
+			this.btnOK.TabIndex = 6;
 			this.btnOK.Text = "OK";
 			this.btnOK.UseVisualStyleBackColor = false;
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
