@@ -1950,12 +1950,14 @@ namespace OutlookSortAddin
         {
             try
             {
-                // Waits 2 seconds after startup, then rebuilds the folder tree every 5 seconds.
-                // Any exception ends the loop for the rest of the session.
+                // Waits 2 seconds after startup, then rebuilds the folder tree every 5 seconds on
+                // the add-in's thread, through the hidden form, since Outlook's objects and the
+                // shared options belong to that thread. Any exception ends the loop for the rest of
+                // the session.
                 Thread.Sleep(2000);
                 while (true)
                 {
-                    RefreshOutlookData();
+                    form.Invoke(func);
                     Thread.Sleep(5000);
                 }
             }

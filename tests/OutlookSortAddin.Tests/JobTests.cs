@@ -254,7 +254,11 @@ namespace OutlookSortAddin.Tests
                 host.Addin.OnStartupComplete(ref custom);
                 Func<Node, IEnumerable<string>> names = null;
                 names = node => new[] { node.Data.Name }.Concat(node.Children.SelectMany(names));
-                Node first = WaitForTree(Host.Options.FolderRootNode);
+                // The refresh runs on the add-in's thread, so not while that thread does not pump.
+                Node started = Host.Options.FolderRootNode;
+                Thread.Sleep(3000);
+                Assert.Same(started, Host.Options.FolderRootNode);
+                Node first = WaitForTree(started);
                 Assert.Equal(new[] { "Root", "Personal Folders", "Inbox", "Projects", "Invoices", "Sent Items", "Drafts", "Archive" }, names(first));
 
                 Host.Options.DisplayPF = true;
@@ -270,7 +274,10 @@ namespace OutlookSortAddin.Tests
         private static Node WaitForTree(Node previous)
         {
             for (int i = 0; i < 200 && Host.Options.FolderRootNode == previous; i++)
+            {
+                Application.DoEvents();
                 Thread.Sleep(50);
+            }
             Assert.NotSame(previous, Host.Options.FolderRootNode);
             return Host.Options.FolderRootNode;
         }
