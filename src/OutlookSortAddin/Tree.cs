@@ -181,8 +181,6 @@ namespace OutlookSortAddin
             newOfftNode.Text = child.Name;
             newOfftNode.Depth = parent.Depth + 1;
             newOfftNode.ParentID = parent.ID;
-            // This overwrites the session ID set above with the parent's store ID.
-            newOfftNode.SessionID = parent.StoreID;
             newOfftNode.ID = System.Guid.NewGuid().ToString().ToUpper();
             newOfftNode.Name = child.Name;
 

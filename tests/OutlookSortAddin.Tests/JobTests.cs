@@ -215,7 +215,7 @@ namespace OutlookSortAddin.Tests
             host = new Host().Start();
             frmSelectFolder dialog = new frmSelectFolder();
             Assert.True(dialog.InitializeForm(true, true));
-            string completed = null, selected = null;
+            string completed = null, selected = null, session = null;
             bool emptyNameKeptOpen = false;
             Dialogs.Answer<frmSelectFolder>(form =>
             {
@@ -231,12 +231,14 @@ namespace OutlookSortAddin.Tests
                 Dialogs.Click(form, "btn_CreateFld");
                 TreeNode node = Dialogs.Get<TreeView>(form, "lstEmailFolders").SelectedNode;
                 selected = node.Parent.Text + "\\" + node.Text;
+                session = ((OutlookFolderTreeNode)node).SessionID;
                 Dialogs.Click(form, "btnOK");
             });
             Assert.Equal(DialogResult.OK, dialog.ShowDialog());
             Assert.Equal("Invoices", completed);
             Assert.True(emptyNameKeptOpen);
             Assert.Equal("Invoices\\2026", selected);
+            Assert.Equal(Host.Options.sessionID, session);
             Assert.Equal("2026", dialog.SelectedFolder.Name);
             Assert.Equal(host.Invoices.FolderPath + "\\2026", dialog.SelectedFolder.FolderPath);
         }
