@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Outlook
 {
     public enum OlItemType { olMailItem = 0, olPostItem = 6 }
 
-    public enum OlExchangeConnectionMode { olNoExchange, olCachedOffline, olDisconnected, olCachedDisconnected, olOnline }
+    public enum OlExchangeConnectionMode { olNoExchange, olCachedOffline, olDisconnected, olCachedDisconnected, olOffline, olOnline }
 
     public enum OlUserPropertyType { olYesNo }
 

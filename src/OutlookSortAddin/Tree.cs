@@ -145,6 +145,7 @@ namespace OutlookSortAddin
                     case Microsoft.Office.Interop.Outlook.OlExchangeConnectionMode.olCachedDisconnected:
                     case Microsoft.Office.Interop.Outlook.OlExchangeConnectionMode.olDisconnected:
                     case Microsoft.Office.Interop.Outlook.OlExchangeConnectionMode.olCachedOffline:
+                    case Microsoft.Office.Interop.Outlook.OlExchangeConnectionMode.olOffline:
                         if (folder.FolderPath.Contains(@"\Public Folders"))
                             return false;
                         break;
