@@ -209,7 +209,7 @@ namespace OutlookSortAddin
                 // shifted.
                 if ((subjectNode = findNodeByAttr("By_subject", Obfuscate(emailSubject, 0))) != null)
                 {
-                    if (String.Compare(subjectNode.Attributes[2].ToString(), selectedEmailFolder.EntryID) != 0)
+                    if (String.Compare(subjectNode.Attributes[2].Value, Obfuscate(selectedEmailFolder.EntryID, 0)) != 0)
                         storage.DocumentElement.FirstChild.NextSibling.ReplaceChild(newSubject, subjectNode);
                 }
                 else
@@ -257,7 +257,7 @@ namespace OutlookSortAddin
 
                     if ((recipientName = findNodeByAttr("By_recipient", att7.Value)) != null)
                     {
-                        if (String.Compare(recipientName.Attributes[1].ToString(), selectedEmailFolder.EntryID) != 0)
+                        if (String.Compare(recipientName.Attributes[1].Value, Obfuscate(selectedEmailFolder.EntryID, 0)) != 0)
                             storage.DocumentElement.FirstChild.NextSibling.NextSibling.ReplaceChild(newrecipient, recipientName);
                     }
                     else
