@@ -56,6 +56,7 @@ namespace OutlookSortAddin
         private MAPIFolder defaultFolder;
 
 		private String sessionID;
+		private bool allowChkAllThread, allowChkAllFromSender;
 
 		protected override void Dispose( bool disposing )
 		{
@@ -339,8 +340,8 @@ namespace OutlookSortAddin
 				Control activeControl = this.ActiveControl;
 
 				this.lblVersion.Text = Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
-                this.chkAllThread.Enabled = allowChkAllThread;
-                this.AllEmailFromSender.Enabled = allowChkAllFromSender;
+                this.chkAllThread.Enabled = this.allowChkAllThread = allowChkAllThread;
+                this.AllEmailFromSender.Enabled = this.allowChkAllFromSender = allowChkAllFromSender;
 
 				this.chkAllThread.Text = "Move all emails in this thread";
 
@@ -1043,7 +1044,8 @@ namespace OutlookSortAddin
 
         /// <summary>
         /// Makes the two filing options exclusive. Unchecking the other box fires its handler,
-        /// which only re-enables this box, so the two handlers don't loop.
+        /// which only re-enables this box where the caller allowed it, so the two handlers don't
+        /// loop.
         /// </summary>
         private void chkAllThread_CheckedChanged(object sender, EventArgs e)
         {
@@ -1054,7 +1056,7 @@ namespace OutlookSortAddin
             }
             else
             {
-                this.AllEmailFromSender.Enabled = true;
+                this.AllEmailFromSender.Enabled = this.allowChkAllFromSender;
             }
         }
 
@@ -1067,7 +1069,7 @@ namespace OutlookSortAddin
             }
             else
             {
-                this.chkAllThread.Enabled = true;
+                this.chkAllThread.Enabled = this.allowChkAllThread;
             }
         }
 	}
