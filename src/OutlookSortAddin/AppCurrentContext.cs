@@ -144,7 +144,7 @@ namespace OutlookSortAddin
 			// Send the form to front
 			frm.TopMost = true;
 			// Open the form
-			frm.ShowDialog();
+			using (frm) frm.ShowDialog();
 			// We must wait for the user click
 			if (!frm.OkPressed)
 				return false;

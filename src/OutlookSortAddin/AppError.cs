@@ -151,7 +151,7 @@ namespace OutlookSortAddin
             MessageBox.Show("Could not initialize error window!", AppDefs.CUSTOM_MESSAGE_DEFAULT_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         else
-          msg.ShowDialog();
+          using (msg) msg.ShowDialog();
 
         // Clears the error after it has been shown, so a second call shows empty text.
         _iErrorNumber = 0;
