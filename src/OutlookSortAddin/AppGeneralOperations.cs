@@ -167,6 +167,7 @@ namespace OutlookSortAddin
                         AppCurrentContext.GetInstance().PluginOptions.DisplayPF = false;
                         AppCurrentContext.GetInstance().PluginOptions.PromptOnSending = true;
                         AppCurrentContext.GetInstance().PluginOptions.AutoFile = false;
+                        rkSt.Close();
                         rkSt = Registry.CurrentUser.CreateSubKey("Software\\Selbeno\\TuckAway");
                         rkSt.Close();
                         rkSt = Registry.CurrentUser.OpenSubKey("Software\\Selbeno\\TuckAway", true);
