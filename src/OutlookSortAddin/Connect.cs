@@ -750,7 +750,7 @@ namespace OutlookSortAddin
                                                 // 'Bob''s plan'. Without this, any apostrophe breaks
                                                 // the filter and the whole folder is skipped by the
                                                 // empty catch.
-                                                String strFilter = "[Subject] = '" + subject.Replace("'", "''").Replace("\"", "\"\"") + "'";
+                                                String strFilter = "[Subject] = '" + subject.Replace("'", "''") + "'";
                                                 foldItems = foldItems.Restrict(strFilter);
                                                 if (null != foldItems && foldItems.Count > 0)
                                                 {
@@ -994,7 +994,7 @@ namespace OutlookSortAddin
                                     // The filter is built from the first selected mail's subject.
                                     // Every item in the loop reuses it, as well as that mail's
                                     // parent folder.
-                                    strFilter = "[Subject] = '" + subject.Replace("'", "''").Replace("\"", "\"\"") + "'";
+                                    strFilter = "[Subject] = '" + subject.Replace("'", "''") + "'";
                                     Outlook.MAPIFolder predFold = mailItem.Parent as Outlook.MAPIFolder;
                                     Outlook.Items foldItems = predFold.Items;
                                     foldItems.IncludeRecurrences = true;
