@@ -1021,37 +1021,37 @@ namespace OutlookSortAddin
                                         {
                                             MoveEmailExtn(item, formSelectFolder.SelectedFolder);
                                         }
-                                        foreach(Outlook.MAPIFolder inbox in AppCurrentContext.GetInstance().OutlookApplication.Session.Folders)
-                                        foreach (Outlook.MAPIFolder fld in inbox.Folders)
+                                    }
+                                    foreach(Outlook.MAPIFolder inbox in AppCurrentContext.GetInstance().OutlookApplication.Session.Folders)
+                                    foreach (Outlook.MAPIFolder fld in inbox.Folders)
+                                    {
+                                        try
                                         {
-                                            try
+                                            if (fld.DefaultItemType == Outlook.OlItemType.olMailItem)
                                             {
-                                                if (fld.DefaultItemType == Outlook.OlItemType.olMailItem)
+                                                foldItems = fld.Items;
+                                                foldItems.IncludeRecurrences = true;
+                                                if (!fld.EntryID.Equals(formSelectFolder.SelectedFolder.EntryID))
                                                 {
-                                                    foldItems = fld.Items;
-                                                    foldItems.IncludeRecurrences = true;
-                                                    if (!fld.EntryID.Equals(formSelectFolder.SelectedFolder.EntryID))
+                                                    foldItems = foldItems.Restrict(strFilter);
+                                                    if (null != foldItems && foldItems.Count > 0)
                                                     {
-                                                        foldItems = foldItems.Restrict(strFilter);
-                                                        if (null != foldItems && foldItems.Count > 0)
+                                                        // Walk backwards because each Move shrinks the
+                                                        // restricted collection.
+                                                        for (int i = foldItems.Count; i >= 1; i--)
                                                         {
-                                                            // Walk backwards because each Move shrinks the
-                                                            // restricted collection.
-                                                            for (int i = foldItems.Count; i >= 1; i--)
+                                                            if (foldItems[i] is Outlook.MailItem)
                                                             {
-                                                                if (foldItems[i] is Outlook.MailItem)
-                                                                {
-                                                                    Outlook.MailItem m = (Outlook.MailItem)foldItems[i];
-                                                                    MoveEmailExtn(m, formSelectFolder.SelectedFolder);
-                                                                    XMLStorage.StoreHistory(m, formSelectFolder.SelectedFolder, stringPrepare(m.Subject));
-                                                                }
+                                                                Outlook.MailItem m = (Outlook.MailItem)foldItems[i];
+                                                                MoveEmailExtn(m, formSelectFolder.SelectedFolder);
+                                                                XMLStorage.StoreHistory(m, formSelectFolder.SelectedFolder, stringPrepare(m.Subject));
                                                             }
                                                         }
                                                     }
                                                 }
                                             }
-                                            catch { }
                                         }
+                                        catch { }
                                     }
                                 }
                                 else
