@@ -1084,7 +1084,7 @@ namespace OutlookSortAddin
                                                             Outlook.MailItem m = (Outlook.MailItem)foldItems[i];
 
                                                             MoveEmailExtn(m, formSelectFolder.SelectedFolder);
-                                                            XMLStorage.StoreHistory(m, formSelectFolder.SelectedFolder, subject);
+                                                            XMLStorage.StoreHistory(m, formSelectFolder.SelectedFolder, stringPrepare(m.Subject));
                                                         }
                                                     }
                                                 }
@@ -1098,9 +1098,9 @@ namespace OutlookSortAddin
                                     }
                                 }
 
-                                // History is recorded for each selected item under the first
-                                // mail's prepared subject.
-                                XMLStorage.StoreHistory(item, formSelectFolder.SelectedFolder, subject);
+                                // History is recorded for each selected item under its own
+                                // prepared subject.
+                                XMLStorage.StoreHistory(item, formSelectFolder.SelectedFolder, stringPrepare(item.Subject));
                             }
                         }
                     }
