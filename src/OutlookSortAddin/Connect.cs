@@ -1199,10 +1199,11 @@ namespace OutlookSortAddin
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Returns null, not an empty list, on failure, so callers can tell an error apart
                 // from an empty selection.
+                error = new AppError("Could not read the selected emails!", ex);
                 return null;
             }
 
