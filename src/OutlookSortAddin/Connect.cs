@@ -836,7 +836,8 @@ namespace OutlookSortAddin
 
             if (mailItem.Subject != null && mailItem.Subject.Length > 0)
             {
-                node = XMLStorage.findNodeByAttr("By_subject", XMLStorage.Obfuscate(stringPrepare(mailItem.Subject), 0));
+                // Quotes are replaced as StoreHistory replaces them before the key is shifted.
+                node = XMLStorage.findNodeByAttr("By_subject", XMLStorage.Obfuscate(stringPrepare(mailItem.Subject).Replace("\"", "&qout"), 0));
                 if (node != null)
                 {
                     // For By_subject nodes the folder id is attribute index 2; for By_recipient

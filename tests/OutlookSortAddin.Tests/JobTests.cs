@@ -201,8 +201,8 @@ namespace OutlookSortAddin.Tests
         public void WritingAMailWithAFiledSubjectPredictsItsFolder()
         {
             host = new Host().Start();
-            XMLStorage.StoreHistory(Host.Mail(host.Inbox, "Budget", "Ann"), host.Projects, "Budget");
-            Outlook.MailItem mail = Host.Mail(host.Drafts, "RE: Budget", null, "Zed");
+            XMLStorage.StoreHistory(Host.Mail(host.Inbox, "Budget \"Q3\"", "Ann"), host.Projects, "Budget \"Q3\"");
+            Outlook.MailItem mail = Host.Mail(host.Drafts, "RE: Budget \"Q3\"", null, "Zed");
             host.Outlook.Inspectors.Add(mail);
             host.Addin.OnEvent(Helpers.ControlType.Subject, Helpers.EventType.LostFocus, mail.Subject);
             Assert.Same(host.Projects, mail.SaveSentMessageFolder);
