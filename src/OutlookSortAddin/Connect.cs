@@ -739,10 +739,7 @@ namespace OutlookSortAddin
                                         {
                                             Outlook.Items foldItems = fld.Items;
                                             foldItems.IncludeRecurrences = true;
-                                            // Here folders are skipped by name, so any folder with
-                                            // the same name as the target is skipped, not just the
-                                            // target itself.
-                                            if (!fld.Name.Equals(formSelectFolder.SelectedFolder.Name))
+                                            if (!fld.EntryID.Equals(formSelectFolder.SelectedFolder.EntryID))
                                             {
                                                 // Single quotes in the subject are doubled so the
                                                 // subject stays one quoted literal in the Restrict

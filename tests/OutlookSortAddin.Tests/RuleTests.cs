@@ -194,10 +194,13 @@ namespace OutlookSortAddin.Tests
             Outlook.MailItem received = Host.Mail(host.Inbox, "Budget", "Ann");
             Outlook.MailItem draft = Host.Mail(host.Drafts, "RE: Budget", null, "Ann");
             Outlook.MailItem mail = Host.Mail(host.Drafts, "RE: Budget", null, "Ann");
+            Outlook.MAPIFolder other = host.Outlook.Session.Folders.Add("Mailbox", Outlook.OlItemType.olMailItem);
+            Outlook.MailItem elsewhere = Host.Mail(other.Folders.Add("Projects", Type.Missing), "Budget", "Bob");
             Dialogs.Answer(Host.Pick("proj", "chkAllThread"));
             mail.Send();
             Assert.Same(host.Projects, mail.Parent);
             Assert.Same(host.Projects, received.Parent);
+            Assert.Same(host.Projects, elsewhere.Parent);
             Assert.Same(host.Drafts, draft.Parent);
         }
 
