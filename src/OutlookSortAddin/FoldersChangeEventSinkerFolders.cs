@@ -2,7 +2,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace OutlookSortAddin
 {
-    partial class FoldersChangeEnentSinker
+    partial class FoldersChangeEventSinker
     {
         /// <summary>
         /// Adds the folder and all its subfolders to subFolderList and listens to each one's

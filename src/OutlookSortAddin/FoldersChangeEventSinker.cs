@@ -4,7 +4,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace OutlookSortAddin
 {
-    partial class FoldersChangeEnentSinker
+    partial class FoldersChangeEventSinker
     {
         private Outlook.Application app;
         private Outlook.NameSpace nSpace;
@@ -15,7 +15,7 @@ namespace OutlookSortAddin
         /// folder and cleared afterwards, so entries never carry over between folders. Exceptions
         /// are written to the console, so construction never throws.
         /// </summary>
-        public FoldersChangeEnentSinker()
+        public FoldersChangeEventSinker()
         {
             try
             {
