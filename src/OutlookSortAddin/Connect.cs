@@ -476,7 +476,7 @@ namespace OutlookSortAddin
                 try
                 {
                     StoreFolders();
-                    XMLStorage.FlashStorage();
+                    XMLStorage.FlushStorage();
                     AppCurrentContext.GetInstance().unLoadMeasurementsFile();
                     // Unsubscribing stops Outlook from calling into this object after close.
                     _Application.ItemSend -= itemSendEventHandler;
@@ -570,7 +570,7 @@ namespace OutlookSortAddin
             {
                 try
                 {
-                    XMLStorage.f(fold, true);
+                    XMLStorage.StoreFolders(fold, true);
                 }
                 catch { }
             }
@@ -1355,7 +1355,7 @@ namespace OutlookSortAddin
             try
             {
                 StoreFolders();
-                XMLStorage.FlashStorage();
+                XMLStorage.FlushStorage();
                 AppCurrentContext.GetInstance().unLoadMeasurementsFile();
                 _Application.ItemSend -= itemSendEventHandler;
             }

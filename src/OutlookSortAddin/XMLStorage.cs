@@ -41,7 +41,7 @@ namespace OutlookSortAddin
         /// 23; applying 1 to the result gives "ab" back. Null or empty input returns null, not an
         /// empty string.
         /// </summary>
-        public static string Obfuscate(string txt,int opearation)
+        public static string Obfuscate(string txt,int operation)
         {
             if (txt == null || txt.Equals(""))
                 return null;
@@ -54,9 +54,9 @@ namespace OutlookSortAddin
                 // Stored attributes hold shifted text, so a search key must be shifted with
                 // operation 0 before it is compared.
                 int val = (int)array[i];
-                if (opearation == 0)
+                if (operation == 0)
                     val = (int)array[i] + 22 + i;
-                else if (opearation == 1)
+                else if (operation == 1)
                     val = (int)array[i] - 22 - i;
                 array[i] = (char)val;
 
@@ -118,7 +118,7 @@ namespace OutlookSortAddin
   
             return true;
         }
-        public static Boolean FlashStorage()
+        public static Boolean FlushStorage()
         {
             // Save document
             storage.Save(file);
@@ -368,7 +368,7 @@ namespace OutlookSortAddin
         /// recorded, so every folder can appear in the history. The starting folder itself is not
         /// recorded, only its descendants. Recursion depth equals folder nesting depth.
         /// </summary>
-        public static void f(Outlook.MAPIFolder subFolder, bool isFirst)
+        public static void StoreFolders(Outlook.MAPIFolder subFolder, bool isFirst)
         {
             if (subFolder.Name.Contains("Server Failures"))
                 return;
@@ -410,7 +410,7 @@ namespace OutlookSortAddin
 
             foreach (MAPIFolder folder in subFolder.Folders)
             {
-                f(folder, false);
+                StoreFolders(folder, false);
             }
         }
         /// <summary>
