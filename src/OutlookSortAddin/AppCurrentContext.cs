@@ -12,7 +12,7 @@ namespace OutlookSortAddin
 	/// </summary>
 	public class AppCurrentContext
 	{
-		static private AppCurrentContext _AppSettings;
+		static private AppCurrentContext _instance;
 
 		private AppError error;
 		private Microsoft.Office.Interop.Outlook.Application oApp;
@@ -36,11 +36,11 @@ namespace OutlookSortAddin
 		[DebuggerStepThrough]
 		public static AppCurrentContext GetInstance()
 		{
-			if (_AppSettings == null)
+			if (_instance == null)
 			{
-				_AppSettings = new AppCurrentContext();
+				_instance = new AppCurrentContext();
 			}
-			return _AppSettings;
+			return _instance;
 		}
 
 		private bool loadMeasurementsFile()
