@@ -32,7 +32,7 @@ namespace OutlookSortAddin
         private Outlook.Explorer _Explorer;
         private bool licensed;
         private Form form;
-        private DoStuff func;
+        private MethodInvoker func;
         private Outlook.Folders OLfolders;
         private Outlook.Inspectors _objInspectors;
         private IRibbonUI _objRibbonUI;
@@ -1919,15 +1919,13 @@ namespace OutlookSortAddin
 
         #region Data updating thread
 
-        private delegate void DoStuff();
-
         /// <summary>
         /// The hidden form is shown and hidden once so that it gets a window handle while it stays
         /// invisible.
         /// </summary>
         void InitializeDataThreadTimer()
         {
-            func = new DoStuff(RefreshOutlookData);
+            func = new MethodInvoker(RefreshOutlookData);
             form = new Form();
             form.Visible = false;
             form.Size = new System.Drawing.Size(0, 0);
