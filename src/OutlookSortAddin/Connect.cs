@@ -63,7 +63,7 @@ namespace OutlookSortAddin
         public struct InspectorObjects
         {
             public Outlook.Inspector objInspector;
-            public Office.CommandBarButton objInspectorButtonHelloWorld;
+            public Office.CommandBarButton objInspectorButton;
             public Office.CommandBarComboBox objInspectorEditBoxEvent;
         };
 
@@ -514,7 +514,7 @@ namespace OutlookSortAddin
                                 try
                                 {
                                     Marshal.FinalReleaseComObject(sStruct.objInspector);
-                                    Marshal.FinalReleaseComObject(sStruct.objInspectorButtonHelloWorld);
+                                    Marshal.FinalReleaseComObject(sStruct.objInspectorButton);
                                     Marshal.FinalReleaseComObject(sStruct.objInspectorEditBoxEvent);
                                 }
                                 catch
@@ -1268,7 +1268,7 @@ namespace OutlookSortAddin
                             try
                             {
                                 Marshal.FinalReleaseComObject(sStruct.objInspector);
-                                Marshal.FinalReleaseComObject(sStruct.objInspectorButtonHelloWorld);
+                                Marshal.FinalReleaseComObject(sStruct.objInspectorButton);
                                 Marshal.FinalReleaseComObject(sStruct.objInspectorEditBoxEvent);
                             }
                             catch

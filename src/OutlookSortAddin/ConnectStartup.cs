@@ -115,9 +115,9 @@ namespace OutlookSortAddin
                     sStruct.objInspector = Inspector;
 
                     Office.CommandBar addinBar = Inspector.CommandBars.Add(_messageTitle, myMissing, false, true);
-                    sStruct.objInspectorButtonHelloWorld = (Office.CommandBarButton)addinBar.Controls.Add(Office.MsoControlType.msoControlButton, myMissing, myMissing, myMissing, true);
-                    sStruct.objInspectorButtonHelloWorld.Caption = _messageTitle;
-                    sStruct.objInspectorButtonHelloWorld.Click += new Office._CommandBarButtonEvents_ClickEventHandler(On_Inspector_Toolbar_Button_Clicked);
+                    sStruct.objInspectorButton = (Office.CommandBarButton)addinBar.Controls.Add(Office.MsoControlType.msoControlButton, myMissing, myMissing, myMissing, true);
+                    sStruct.objInspectorButton.Caption = _messageTitle;
+                    sStruct.objInspectorButton.Click += new Office._CommandBarButtonEvents_ClickEventHandler(On_Inspector_Toolbar_Button_Clicked);
 
                     sStruct.objInspectorEditBoxEvent = (Office.CommandBarComboBox)addinBar.Controls.Add(Office.MsoControlType.msoControlEdit, myMissing, myMissing, myMissing, true);
                     sStruct.objInspectorEditBoxEvent.Tag = "TextBoxEvent";

@@ -7,6 +7,6 @@ namespace OutlookSortAddin
 	public struct InspectorObjects
 	{
 		public Microsoft.Office.Interop.Outlook.Inspector objInspector;
-		public Microsoft.Office.Core.CommandBarButton objInspectorButtonHelloWorld;
+		public Microsoft.Office.Core.CommandBarButton objInspectorButton;
 	}
 }
