@@ -729,8 +729,8 @@ namespace OutlookSortAddin
                             {
                                 // Only the top-level stores and their direct child folders are
                                 // searched; deeper subfolders are not.
-                                foreach(Outlook.MAPIFolder inbox in AppCurrentContext.GetInstance().OutlookApplication.Session.Folders)
-                                foreach (Outlook.MAPIFolder fld in inbox.Folders)
+                                foreach(Outlook.MAPIFolder store in AppCurrentContext.GetInstance().OutlookApplication.Session.Folders)
+                                foreach (Outlook.MAPIFolder fld in store.Folders)
                                 {
                                     try
                                     {
@@ -935,7 +935,7 @@ namespace OutlookSortAddin
         private void crossVersionMoveMailButton()
         {
             String subject = "";
-            Boolean rootCall = false;
+            Boolean severalSelected = false;
             String senderName = "";
 
             try
@@ -956,7 +956,7 @@ namespace OutlookSortAddin
                     // With several mails selected, the dialog is opened with its first argument
                     // false.
                     if (mailItems.Count > 1)
-                        rootCall = true;
+                        severalSelected = true;
                     Outlook.MailItem mailItem = mailItems[0];
 
                     subject = stringPrepare(mailItem.Subject);
@@ -973,7 +973,7 @@ namespace OutlookSortAddin
 
                     // Display dialog form
                     frmSelectFolder formSelectFolder = new frmSelectFolder();
-                    formSelectFolder.InitializeForm(!rootCall, true);
+                    formSelectFolder.InitializeForm(!severalSelected, true);
 
                     if (formSelectFolder.ShowDialog() == DialogResult.OK)
                     {
@@ -1020,8 +1020,8 @@ namespace OutlookSortAddin
                                             MoveEmailExtn(item, formSelectFolder.SelectedFolder);
                                         }
                                     }
-                                    foreach(Outlook.MAPIFolder inbox in AppCurrentContext.GetInstance().OutlookApplication.Session.Folders)
-                                    foreach (Outlook.MAPIFolder fld in inbox.Folders)
+                                    foreach(Outlook.MAPIFolder store in AppCurrentContext.GetInstance().OutlookApplication.Session.Folders)
+                                    foreach (Outlook.MAPIFolder fld in store.Folders)
                                     {
                                         try
                                         {
