@@ -25,7 +25,7 @@ namespace OutlookSortAddin
         /// <summary>
         /// Nested under the add-in key, so removing that key also removes these settings.
         /// </summary>
-        public const string REG_KEY_OUTLOOK_OFFILINEEXCHANGE_ADDIN = "Software\\Selbeno\\TuckAway\\offlineexchange";
+        public const string REG_KEY_OUTLOOK_OFFLINEEXCHANGE_ADDIN = "Software\\Selbeno\\TuckAway\\offlineexchange";
         public const string REG_KEY_LOGGING = "Logging";
         public const string REG_KEY_PUBLIC_FOLDERS = "Display Public Folders";
         public const string REG_KEY_AUTO_FILE_SENT_ITEMS = "Auto-file sent emails";

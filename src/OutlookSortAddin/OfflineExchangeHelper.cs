@@ -12,13 +12,12 @@ namespace OutlookSortAddin
         /// <param name="FolderSyncIssuesEntryID">Sync folder id</param>
         internal void SaveDefaultFoldersEntryIDToRegistry(String PublicFoldersEntryID, String PublicFoldersAllPublicFoldersEntryID, String FolderSyncIssuesEntryID)
         {
-            RegistryKey typeOfFolderOutlookSortAddin = null;
             RegistryKey offlineExchangeAddinReg = null;
             RegistryKey excludingFromUseWebViewPaneLayoutReg = null;
 
             try
             {
-                offlineExchangeAddinReg = Registry.CurrentUser.OpenSubKey(AppDefs.REG_KEY_OUTLOOK_OFFILINEEXCHANGE_ADDIN, true);
+                offlineExchangeAddinReg = Registry.CurrentUser.OpenSubKey(AppDefs.REG_KEY_OUTLOOK_OFFLINEEXCHANGE_ADDIN, true);
 
                 if (offlineExchangeAddinReg != null)
                 {
@@ -43,9 +42,6 @@ namespace OutlookSortAddin
             finally
             {
                 // The finally block closes every key that was opened, even when a write throws.
-                if (typeOfFolderOutlookSortAddin != null)
-                    typeOfFolderOutlookSortAddin.Close();
-
                 if (excludingFromUseWebViewPaneLayoutReg != null)
                     excludingFromUseWebViewPaneLayoutReg.Close();
 
