@@ -26,11 +26,11 @@ namespace OutlookSortAddin
 
             try
             {
-                rkSt = Registry.CurrentUser.OpenSubKey("Software\\Selbeno\\TuckAway");
+                rkSt = Registry.CurrentUser.OpenSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN);
 
                 if (rkSt == null)
                 {
-                    rkSt = Registry.CurrentUser.CreateSubKey("Software\\Selbeno\\TuckAway");
+                    rkSt = Registry.CurrentUser.CreateSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN);
                     return null;
                 }
 
@@ -38,7 +38,7 @@ namespace OutlookSortAddin
 
                 // Values are stored as strings; a non-string value would make this cast throw and
                 // the whole load return null.
-                string val = (string)rkSt.GetValue("Add Buttons To Standard CommandBar");
+                string val = (string)rkSt.GetValue(AppDefs.REG_KEY_ADD_BUTTONS_TO_STANDARD_COMMANDBAR);
 
                 if (val != null)
                 {
@@ -49,7 +49,7 @@ namespace OutlookSortAddin
                     pluginOptions.AddButtonsToStandardCommandBar = add;
                 }
                 
-                val = (string)rkSt.GetValue("Move Entire Email Thread");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_MOVE_ENTIRE_EMAIL_THREAD);
 
                 if (val != null)
                 {
@@ -59,7 +59,7 @@ namespace OutlookSortAddin
                 }
 
                 // get default destination folder details
-                val = (string)rkSt.GetValue("Default Folder");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_DEFAULT_OUTLOOK_FOLDER);
                 if (val != null)
                 {
                     // Stored as "entryID|storeID"; any other piece count leaves both IDs empty, so
@@ -73,7 +73,7 @@ namespace OutlookSortAddin
                     }
                 }
 
-                val = (string)rkSt.GetValue("Folder List");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_FOLDERS_LIST);
 
                 // Only a stored folder list marks the options loaded; otherwise an empty
                 // collection is used so later lookups never see null.
@@ -87,7 +87,7 @@ namespace OutlookSortAddin
                     pluginOptions.FoldersTreeCollection = new OutlookFolderTreeCollection();
                 }
 
-                val = (string)rkSt.GetValue("Prompt User On Sending");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_PROMPT_USER_ON_SENDING);
                 if (val != null)
                 {
                     bool promptUser;
@@ -95,7 +95,7 @@ namespace OutlookSortAddin
                     pluginOptions.PromptOnSending = promptUser;
                 }
 
-                val = (string)rkSt.GetValue("Logging");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_LOGGING);
                 if (val != null)
                 {
                     bool promptUser;
@@ -103,7 +103,7 @@ namespace OutlookSortAddin
                     pluginOptions.Logging = promptUser;
                 }
 
-                val = (string)rkSt.GetValue("Display Public Folders");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_PUBLIC_FOLDERS);
                 if (val != null)
                 {
                     bool displayPF;
@@ -111,7 +111,7 @@ namespace OutlookSortAddin
                     pluginOptions.DisplayPF = displayPF;
                 }
 
-                val = (string)rkSt.GetValue("Auto-file sent emails");
+                val = (string)rkSt.GetValue(AppDefs.REG_KEY_AUTO_FILE_SENT_ITEMS);
                 if (val != null)
                 {
                     bool autoFile;
@@ -144,7 +144,7 @@ namespace OutlookSortAddin
 
             try
             {
-                rkSt = Registry.CurrentUser.OpenSubKey("Software\\Selbeno\\TuckAway", true);
+                rkSt = Registry.CurrentUser.OpenSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN, true);
 
                 // A missing key or one with no values is treated as a first run: prompting on send
                 // is switched on, public folders and auto-filing off, before anything is written.
@@ -156,9 +156,9 @@ namespace OutlookSortAddin
 
                     // CreateSubKey here returns a key that is closed and reopened through
                     // OpenSubKey with write access before the values are set.
-                    rkSt = Registry.CurrentUser.CreateSubKey("Software\\Selbeno\\TuckAway");
+                    rkSt = Registry.CurrentUser.CreateSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN);
                     rkSt.Close();
-                    rkSt = Registry.CurrentUser.OpenSubKey("Software\\Selbeno\\TuckAway", true);
+                    rkSt = Registry.CurrentUser.OpenSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN, true);
                 }
                 else
                 {
@@ -168,9 +168,9 @@ namespace OutlookSortAddin
                         AppCurrentContext.GetInstance().PluginOptions.PromptOnSending = true;
                         AppCurrentContext.GetInstance().PluginOptions.AutoFile = false;
                         rkSt.Close();
-                        rkSt = Registry.CurrentUser.CreateSubKey("Software\\Selbeno\\TuckAway");
+                        rkSt = Registry.CurrentUser.CreateSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN);
                         rkSt.Close();
-                        rkSt = Registry.CurrentUser.OpenSubKey("Software\\Selbeno\\TuckAway", true);
+                        rkSt = Registry.CurrentUser.OpenSubKey(AppDefs.REG_KEY_OUTLOOK_SORT_ADDIN, true);
                     }
                 }
 
@@ -179,7 +179,7 @@ namespace OutlookSortAddin
                 // contents.
                 try
                 {
-                    rkSt.SetValue("Add Buttons To Standard CommandBar", AppCurrentContext.GetInstance().PluginOptions.AddButtonsToStandardCommandBar.ToString());
+                    rkSt.SetValue(AppDefs.REG_KEY_ADD_BUTTONS_TO_STANDARD_COMMANDBAR, AppCurrentContext.GetInstance().PluginOptions.AddButtonsToStandardCommandBar.ToString());
                 }
                 catch (Exception excep)
                 {
@@ -189,7 +189,7 @@ namespace OutlookSortAddin
 
                 try
                 {
-                    rkSt.SetValue("Move Entire Email Thread", AppCurrentContext.GetInstance().PluginOptions.MoveEntireEmailThread.ToString());
+                    rkSt.SetValue(AppDefs.REG_KEY_MOVE_ENTIRE_EMAIL_THREAD, AppCurrentContext.GetInstance().PluginOptions.MoveEntireEmailThread.ToString());
                 }
                 catch (Exception excep)
                 {
@@ -201,7 +201,7 @@ namespace OutlookSortAddin
                 {
                     // The pipe joins the two IDs in the format the loader splits on; two empty IDs
                     // store just the pipe.
-                    rkSt.SetValue("Default Folder",
+                    rkSt.SetValue(AppDefs.REG_KEY_DEFAULT_OUTLOOK_FOLDER,
                         AppCurrentContext.GetInstance().PluginOptions.DefaultFolderEntryID + AppDefs.CHARACTER_PIPE + AppCurrentContext.GetInstance().PluginOptions.DefaultFolderStoreID);
                 }
                 catch (Exception excep)
@@ -216,7 +216,7 @@ namespace OutlookSortAddin
                     // untouched.
                     if (AppCurrentContext.GetInstance().PluginOptions.FoldersTreeCollection != null)
                     {
-                        rkSt.SetValue("Folder List", AppCurrentContext.GetInstance().PluginOptions.FoldersTreeCollection.ToXML());
+                        rkSt.SetValue(AppDefs.REG_KEY_FOLDERS_LIST, AppCurrentContext.GetInstance().PluginOptions.FoldersTreeCollection.ToXML());
                     }
                 }
                 catch (Exception excep)
@@ -227,7 +227,7 @@ namespace OutlookSortAddin
 
                 try
                 {
-                    rkSt.SetValue("Prompt User On Sending", AppCurrentContext.GetInstance().PluginOptions.PromptOnSending.ToString());
+                    rkSt.SetValue(AppDefs.REG_KEY_PROMPT_USER_ON_SENDING, AppCurrentContext.GetInstance().PluginOptions.PromptOnSending.ToString());
                 }
                 catch (Exception excep)
                 {
@@ -237,7 +237,7 @@ namespace OutlookSortAddin
 
                 try
                 {
-                    rkSt.SetValue("Display Public Folders", AppCurrentContext.GetInstance().PluginOptions.DisplayPF.ToString());
+                    rkSt.SetValue(AppDefs.REG_KEY_PUBLIC_FOLDERS, AppCurrentContext.GetInstance().PluginOptions.DisplayPF.ToString());
                 }
                 catch (Exception excep)
                 {
@@ -247,7 +247,7 @@ namespace OutlookSortAddin
 
                 try
                 {
-                    rkSt.SetValue("Auto-file sent emails", AppCurrentContext.GetInstance().PluginOptions.AutoFile.ToString());
+                    rkSt.SetValue(AppDefs.REG_KEY_AUTO_FILE_SENT_ITEMS, AppCurrentContext.GetInstance().PluginOptions.AutoFile.ToString());
                 }
                 catch (Exception excep)
                 {
