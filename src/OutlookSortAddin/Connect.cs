@@ -609,11 +609,9 @@ namespace OutlookSortAddin
         {
             try
             {
-                Outlook.MAPIFolder fold = null;
                 if (predFolderID != null && predFolderID.Length > 0)
                 {
-                    fold = AppCurrentContext.GetInstance().OutlookApplication.Session.GetFolderFromID(predFolderID, null);
-                    return fold;
+                    return AppCurrentContext.GetInstance().OutlookApplication.Session.GetFolderFromID(predFolderID, null);
                 }
             }
             catch

@@ -53,11 +53,11 @@ namespace OutlookSortAddin
              
                 // Stored attributes hold shifted text, so a search key must be shifted with
                 // operation 0 before it is compared.
-                int val = (int)array[i];
+                int val = array[i];
                 if (operation == 0)
-                    val = (int)array[i] + 22 + i;
+                    val = array[i] + 22 + i;
                 else if (operation == 1)
-                    val = (int)array[i] - 22 - i;
+                    val = array[i] - 22 - i;
                 array[i] = (char)val;
 
             }
@@ -162,8 +162,8 @@ namespace OutlookSortAddin
                     count = Convert.ToInt32(folderNode.Attributes[2].Value);
                     att3.Value = Convert.ToString(count = count + 1);
 
-                    newfolder.Attributes.Append((XmlAttribute)folderNode.Attributes[0]);
-                    newfolder.Attributes.Append((XmlAttribute)folderNode.Attributes[0]);
+                    newfolder.Attributes.Append(folderNode.Attributes[0]);
+                    newfolder.Attributes.Append(folderNode.Attributes[0]);
                     newfolder.Attributes.Append(att3);
 
                     // The root's first child is the folder section. Sibling navigation only works

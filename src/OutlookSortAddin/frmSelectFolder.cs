@@ -835,7 +835,7 @@ namespace OutlookSortAddin
                                     {
                                         cycleCounter = 0;
                                     }
-                                    node = (OutlookFolderTreeNode)AppCurrentContext.GetInstance().PluginOptions.FoldersTreeCollection.GetMatchingFoldersByName(this.txtQuickSearch.Text[0].ToString())[cycleCounter];
+                                    node = AppCurrentContext.GetInstance().PluginOptions.FoldersTreeCollection.GetMatchingFoldersByName(this.txtQuickSearch.Text[0].ToString())[cycleCounter];
                                     if (node != null)
                                     {
                                         this.btn_CreateFld.Enabled = true;
@@ -853,7 +853,7 @@ namespace OutlookSortAddin
                                         quickSearchFocused = false;
                                         // Only the first letter stays unselected, so repeating it
                                         // keeps cycling.
-                                        int x = (1);
+                                        int x = 1;
                                         this.txtQuickSearch.Text = node.Text;
                                         this.txtQuickSearch.SelectionStart = x;
                                         this.txtQuickSearch.SelectionLength = this.txtQuickSearch.Text.Length - x;
