@@ -96,7 +96,7 @@ namespace OutlookSortAddin
         }
 
         /// <summary>
-        /// Chitulok
+        /// Title
         /// </summary>
         public string Title
         {

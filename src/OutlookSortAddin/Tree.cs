@@ -22,7 +22,7 @@ namespace OutlookSortAddin
     #endregion //FolderChangeEventArgs
 
 
-    #region OulookFolderTreeFactory
+    #region FolderTreeFactory
 
     /// <summary>
     /// Builds folder trees from Outlook folders, skipping folders that are not mail or post
@@ -223,5 +223,5 @@ namespace OutlookSortAddin
             return newOfftNode;
         }
     }
-    #endregion //OulookFolderTreeFactory
+    #endregion //FolderTreeFactory
 }
